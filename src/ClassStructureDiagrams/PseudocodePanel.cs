@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using ClassStructureDiagrams.Problems;
 using Shared;
-using Shared.Wrappers.Unity;
 
 namespace ClassStructureDiagrams
 {

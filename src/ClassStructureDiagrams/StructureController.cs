@@ -82,6 +82,18 @@ namespace ClassStructureDiagrams
 		}
 
 		/// <summary>
+		/// A left click on the empty diagram area creates a class there; a click that a class or a
+		/// panel took this frame has already set ActionPerformed.
+		/// </summary>
+		public void Update()
+		{
+			if (Input.GetMouseButtonUp(0) && IsEditable && !ActionPerformed)
+			{
+				CreateTopLevelClass(UnityEngine.Camera.main.ScreenToWorldPoint(Input.mousePosition));
+			}
+		}
+
+		/// <summary>
 		/// ActionPerformed lasts a single frame: it is cleared after every Update so a click
 		/// consumed by a panel this frame does not also create a class.
 		/// </summary>

@@ -31,7 +31,7 @@ namespace ClassStructureDiagrams
         public void Start()
         {
             if (ShowProblemOnStart)
-                Structure.ShowProblem(interactable: true, reset: true);
+                Structure.ShowProblem(makeInteractableAfterHidingPanel: true, allowProblemRegeneration: true);
         }
 
 
@@ -70,7 +70,7 @@ namespace ClassStructureDiagrams
             
             if (Structure.IsInteractable)
             {
-                Structure.ShowProblem(interactable: true, reset: false);
+                Structure.ShowProblem(makeInteractableAfterHidingPanel: true, allowProblemRegeneration: false);
             }   
         }
 

@@ -90,16 +90,16 @@ namespace ClassStructureDiagrams.Camera
             // Zooming
             if (Input.GetAxis("Mouse ScrollWheel") != 0) Zoom(Input.GetAxis("Mouse ScrollWheel") * 3);
             
-            // Reset centre when button is released
-            if (Input.GetKeyUp(KeyCode.Mouse0))
+            // Reset centre when the right button is released
+            if (Input.GetKeyUp(KeyCode.Mouse1))
             {
                 _centre = null;
                 _oldCentre = null;
                 return;
             }
 
-            // Panning on mouse drag
-            if (Input.GetKey(KeyCode.Mouse0))
+            // Panning on right-button drag
+            if (Input.GetKey(KeyCode.Mouse1))
             {
                 var viewportCentre =  Camera.ScreenToWorldPoint(Input.mousePosition);
                 bool shouldPan;

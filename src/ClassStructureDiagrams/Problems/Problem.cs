@@ -1,4 +1,4 @@
-using ClassStructureDiagrams.Shared;
+using Shared;
 using ClassStructureDiagrams.Structures;
 using ClassStructureDiagrams.Structures.DataModel;
 using ClassStructureDiagrams.Problems.DataModel;
@@ -760,7 +760,7 @@ namespace ClassStructureDiagrams.Problems
         {
             var containerObject = UnityEngine.Object.Instantiate(_structure.ClassContainerPrefab, ExpectedStructure.transform);
             var container = containerObject.GetComponent<ClassContainer>();
-            container.SetupContainer(_structure);
+            container.SetupContainer(_structure, containerObject.transform.position, false);
             _containersToRelocate.Add(container);
 
             // The root class of each new container is reused for the target rather than creating

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ClassStructureDiagrams.Structures.DataModel;
+using Shared;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -67,7 +68,7 @@ namespace ClassStructureDiagrams.Structures
 
                 // Adding subclasses is only offered for class-building problems; other problem
                 // types keep the button disabled.
-                if (structure.Problem.TypeOfProblem != ClassStructureProblem.ProblemType.ClassBuilding)
+                if (structure.Problem.TypeOfProblem != Problems.Problem.ProblemType.Inheritance)
                 {
                     AddChildButton.enabled = false;
                     AddChildButton.GetComponentInChildren<Text>().color = ColorScheme.DisabledText;
@@ -212,7 +213,7 @@ namespace ClassStructureDiagrams.Structures
 
         public void ShowProblem()
         {
-            Structure.ShowProblem(interactable: false, reset: false);
+            Structure.ShowProblem(makeInteractableAfterHidingPanel: false, allowProblemRegeneration: false);
         }
     }
 }

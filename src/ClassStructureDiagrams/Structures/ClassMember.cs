@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ClassStructureDiagrams.Structures.DataModel;
+using Shared;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

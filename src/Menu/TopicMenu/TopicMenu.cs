@@ -5,7 +5,6 @@ using Shared.Activities;
 using Shared.Scenes;
 
 using UnityEngine;
-using UnityEngine.PlayerLoop;
 using UnityEngine.UI;
 
 namespace Menu.TopicMenu

@@ -54,11 +54,27 @@ namespace Shared.Analytics
         /// <param name="quizStats">The stats of a quiz</param>
         public static void QuizEvent(QuizStats quizStats)
         {
+            if (!RemoteSettings.AnalyticsEnabled()) return;
+
+            CreateEventData(quizStats, out var properties, out var metrics);
+            BufferEvent(QuizAnalyticsEvent, properties, metrics);
+            SendTelemetry();
         }
 
         /// <param name="classStructureStats">The states of a class structure</param>
         public static void ClassStructureEvent(ClassStructureStats classStructureStats)
         {
+            if (!RemoteSettings.AnalyticsEnabled()) return;
+
+            CreateEventData(classStructureStats, out var properties, out var metrics);
+            properties["AttemptId"] = classStructureStats.AttemptId;
+            // Each scoring category is a metric of its own.
+            foreach (var category in typeof(ProblemScore).GetProperties())
+            {
+                metrics[category.Name] = (int)category.GetValue(classStructureStats.Score);
+            }
+            BufferEvent(ClassStructureAnalyticsEvent, properties, metrics);
+            SendTelemetry();
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Shared.Attributes
         public string Description { get; }
         public Activity[] Activities { get; }
 
-        public TopicData(string name, string description, Activity[] activities)
+        public TopicData(string name, string description, params Activity[] activities)
         {
             Name = name;
             Description = description;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using ClassStructureDiagrams.Problems.DataModel;
-using ClassStructureDiagrams.Shared;
+using Shared;
 using ClassStructureDiagrams.Structures.DataModel;
 using UnityEngine;
 using Random = System.Random;
@@ -65,7 +65,9 @@ namespace ClassStructureDiagrams.Problems.Levels
             {
                 new TargetClass(
                     chosenClass.ClassName,
-                    memberDictionary
+                    memberDictionary,
+                    0,
+                    false
                 )
             };
 

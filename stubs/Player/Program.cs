@@ -1,0 +1,2 @@
+// Stand-in for Unity's player.
+static class Program { static void Main() { } }
