@@ -1,2 +1,7 @@
-// Stand-in for Unity's player.
-static class Program { static void Main() { } }
+// Stand-in for Unity's player: starts the game at the main menu and reads commands from standard input.
+using System;
+
+static class Program
+{
+	private static void Main() => new Player.Session(Console.Out).Run(Console.In);
+}

@@ -406,6 +406,7 @@ namespace UnityEngine
 		}
 
 		public static InputField FocusedField => InputField.Focused;
+		public static bool ColourSet(Graphic graphic) => graphic.ColorSet;
 
 		private static bool Usable(Selectable s) => !s.Destroyed && s.enabled && s.interactable && s.gameObject.activeInHierarchy;
 
