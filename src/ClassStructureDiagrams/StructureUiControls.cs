@@ -140,9 +140,10 @@ namespace ClassStructureDiagrams
             // Input to the structure is blocked while the pseudocode panel is open, and
             // HidePseudocode restores it.
             Structure.IsInteractable = false;
+            // The panel is shown before its setup, which looks up the button labels on active objects only.
+            PseudocodePanel.SetActive(true);
             var pseudocodePanel = PseudocodePanel.GetComponent<PseudocodePanel>();
             pseudocodePanel.Setup(Structure.Problem);
-            PseudocodePanel.SetActive(true);
         }
 
         public void HidePseudocode()

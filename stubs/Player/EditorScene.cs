@@ -19,6 +19,8 @@ namespace Player
 			var structure = Node<StructureController>("StructureController");
 			var camera = Node<UnityEngine.Camera>("Main Camera");
 			camera.transform.position = new Vector3(0f, 0f, -10f);
+			// The scene's size sets the bounds the diagram is kept in; ZoomAndPan then starts closer in.
+			camera.orthographicSize = 8f;
 			camera.gameObject.AddComponent<CameraBounds>();
 			camera.gameObject.AddComponent<ZoomAndPan>().Structure = structure;
 			Node<EventSystem>("EventSystem").gameObject.AddComponent<DragThreshold>();
@@ -33,8 +35,8 @@ namespace Player
 			controls.FeedbackViewControls = Node("FeedbackViewControls", controls.transform, false);
 			var feedbackControls = controls.FeedbackViewControls.transform;
 			Button("Feedback", feedbackControls, controls.Feedback);
-			controls.AlternateSolutionButtonText = Button("See Model Solution...", feedbackControls, controls.AlternateSolutionShown).GetComponentInChildren<Text>();
-			controls.ShowPseudocodeButtonText = Button("Pseudocode", feedbackControls, controls.Pseudocode).GetComponentInChildren<Text>();
+			controls.AlternateSolutionButtonText = Caption(Button("See Model Solution...", feedbackControls, controls.AlternateSolutionShown));
+			controls.ShowPseudocodeButtonText = Caption(Button("Pseudocode", feedbackControls, controls.Pseudocode));
 			controls.ContinueButton = Button("Continue", feedbackControls, controls.Continue, "ContinueButton");
 			controls.RetryButton = Button("Retry", feedbackControls, controls.ConfirmRetry, "RetryButton");
 
@@ -63,7 +65,7 @@ namespace Player
 			Button("Close", textPanel, structure.HideTextPanel);
 			structure.RegenerateButton = Button("Regenerate", textPanel, structure.RegenerateProblem).gameObject;
 			structure.HelpButton = Button("Help", textPanel, null, "HelpButton");
-			structure.HelpButtonText = structure.HelpButton.GetComponentInChildren<Text>();
+			structure.HelpButtonText = Caption(structure.HelpButton);
 			structure.MessagePopupPanel = Node("MessagePopupPanel", canvas, false);
 			structure.MessagePopupText = Label("MessagePopupText", string.Empty, structure.MessagePopupPanel.transform);
 
@@ -85,7 +87,7 @@ namespace Player
 			details.FieldsPane = Node("FieldsPane", details.transform);
 			Label("MethodsHeading", "Methods", details.transform);
 			details.MethodsPane = Node("MethodsPane", details.transform);
-			details.ToggleUnselectedButtonLabel = Button("Hide Unselected", details.transform, details.ToggleUnselectedDisplayListener).GetComponentInChildren<Text>();
+			details.ToggleUnselectedButtonLabel = Caption(Button("Hide Unselected", details.transform, details.ToggleUnselectedDisplayListener));
 			details.AddChildButton = Button("Add Child", details.transform, details.AddChild, "AddChildButton");
 			details.DeleteClassButton = Button("Delete", details.transform, details.DeleteClass, "DeleteClassButton");
 			Button("Problem", details.transform, details.ShowProblem);

@@ -69,6 +69,8 @@ namespace Player
 			return button;
 		}
 
+		private static Text Caption(Button button) => Engine.Under(button).OfType<Text>().First();
+
 		/// <summary>Prefabs are kept under an inactive holder, out of the scene.</summary>
 		private static Transform Prefabs() => Node("Prefabs", null, false).transform;
 

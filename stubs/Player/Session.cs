@@ -105,7 +105,8 @@ namespace Player
 
 		private string Use<T>(string label, Func<T, bool> use) where T : Selectable
 		{
-			var item = Items().OfType<T>().LastOrDefault(t => Label(t) == label || RowLabel(t) == label);
+			// A dropdown, or a toggle without a text of its own, is known by the row it stands in.
+			var item = Items().OfType<T>().LastOrDefault(t => (t is Dropdown || Texts(t).Count == 0 ? RowLabel(t) : Label(t)) == label);
 			if (item == null) return $"No {typeof(T).Name.ToLower()} \"{label}\" on screen.";
 			return use(item) ? null : $"The {typeof(T).Name.ToLower()} \"{label}\" is disabled.";
 		}
