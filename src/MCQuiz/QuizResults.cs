@@ -88,7 +88,7 @@ namespace MCQuiz
         {
             SceneParameters parameters = new()
             {
-                Retries = SceneManager.Parameters.Retries + 1
+                Retries = _quizStats.Retries + 1
             };
 
             // A null scene lets the activity load its default scene, which starts the quiz again.
