@@ -96,6 +96,8 @@ namespace ClassStructureDiagrams
             FeedbackViewControls.SetActive(true);
             // Continue is made the primary button when correct, and Retry otherwise.
             this.HighlightPrimary(ContinueButton.gameObject, RetryButton.gameObject, Structure.Problem.IsCorrect);
+            // Retry is given back for the reuse problem's second part, after a correct first part.
+            RetryButton.enabled = true;
             if (Structure.Problem.IsCorrect)
             {
                 // A correct solution cannot be retried.
