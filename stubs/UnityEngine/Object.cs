@@ -163,11 +163,7 @@ namespace UnityEngine
 		internal Transform _parent;
 		private Vector3 _localPosition;
 
-		public Transform parent
-		{
-			get => _parent;
-			set => SetParent(value);
-		}
+		public Transform parent => _parent;
 
 		internal Transform root => _parent == null ? this : _parent.root;
 
