@@ -86,8 +86,9 @@ namespace Player
 
 		private static void Frames()
 		{
+			// Each frame ends with its destroys and scene loads done; the second lets a new scene's Start and Update run.
 			Engine.Step();
-			do Engine.Step(); while (Engine.Busy);
+			Engine.Step();
 		}
 
 		private static void Wait(float seconds)

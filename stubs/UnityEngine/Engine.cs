@@ -76,7 +76,7 @@ namespace UnityEngine
 			foreach (var root in SceneRoots.ToList()) AwakeTree(root);
 		}
 
-		public static bool Busy => _pendingScene != null || DestroyQueue.Count > 0;
+		private static bool Busy => _pendingScene != null || DestroyQueue.Count > 0;
 
 		/// <summary>One frame: Start for new behaviours, mouse messages, Update, coroutines, LateUpdate, then destroys and scene loads.</summary>
 		public static void Step(float deltaTime = FrameTime)
@@ -128,7 +128,7 @@ namespace UnityEngine
 				foreach (var go in Tree(root)) yield return go;
 		}
 
-		private static IEnumerable<GameObject> Tree(GameObject go)
+		internal static IEnumerable<GameObject> Tree(GameObject go)
 		{
 			yield return go;
 			foreach (var child in go.transform.Children.ToList())

@@ -94,19 +94,8 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
 
 		/// <summary>Depth first, over active objects only, as Unity does by default.</summary>
-		public T[] GetComponentsInChildren<T>()
-		{
-			var found = new List<T>();
-			Collect(this, found);
-			return found.ToArray();
-		}
-
-		private static void Collect<T>(GameObject go, List<T> found)
-		{
-			if (!go.activeInHierarchy) return;
-			found.AddRange(go.Components.OfType<T>());
-			foreach (var child in go.transform.Children.ToList()) Collect(child.gameObject, found);
-		}
+		public T[] GetComponentsInChildren<T>() =>
+			Engine.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.Components.OfType<T>()).ToArray();
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
