@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using ClassStructureDiagrams;
+using ClassStructureDiagrams.Camera;
 using ClassStructureDiagrams.Problems;
 using ClassStructureDiagrams.Problems.DataModel;
 using ClassStructureDiagrams.Structures.DataModel;
@@ -230,13 +231,16 @@ public class ClassStructureTests
 		Build(d, flat);
 		Assert.Contains("You should move on to the inheritance part", Submit(d));
 		Assert.Equal(1, Problem.Score.SpecialRequirement);
-		var screen = d.Do("press Close", "press Continue");
+		var screen = d.Do("press Close", "press See Model Solution...", "press Continue");
 		Assert.Contains("with inheritance.", screen);
 		Assert.DoesNotContain("box ", screen);
 		Assert.Equal(Problem.ProblemType.Inheritance, Problem.TypeOfProblem);
 		d.Do("press Close");
 		Build(d, flat);
-		Assert.Contains("Excess Class Members", Submit(d));
+		var feedback = Submit(d);
+		Assert.Contains("Excess Class Members", feedback);
+		// The model solution shown before Continue is not carried into the second part.
+		Assert.Contains("[See Model Solution...]", feedback);
 		Assert.Equal(2, Problem.Score.SpecialRequirement);
 		Assert.False(Problem.IsCorrect);
 		Assert.DoesNotContain("(disabled)", d.Do("press Close", "press Retry", "press Yes"));
@@ -249,6 +253,37 @@ public class ClassStructureTests
 		Build(d, Model());
 		AssertAccepted(d, Submit(d));
 		Assert.Equal(3, Problem.Score.SpecialRequirement);
+	}
+
+	static (float X, float Y, float Size) View(string screen)
+	{
+		var m = Regex.Match(screen, @"view at \(([-\d.]+), ([-\d.]+)\) size ([\d.]+)");
+		Assert.True(m.Success, screen);
+		return (Number(m.Groups[1].Value), Number(m.Groups[2].Value), Number(m.Groups[3].Value));
+	}
+
+	static float Number(string text) => float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
+
+	[Fact]
+	public void ScrollZoomsAndRightDragPansInsideTheBounds()
+	{
+		var d = Open(Activity.ClassesSingle);
+		var zoom = UnityEngine.Object.FindObjectOfType<ZoomAndPan>();
+		Assert.Equal((0f, 0f, zoom.StartingOrthographicSize), View(d.Screen));
+		// Scrolling changes the size, stopping at its limits.
+		Assert.Equal(zoom.MaxOrthographicSize, View(d.Do("scroll 1", "scroll 10")).Size);
+		Assert.Equal(zoom.MinOrthographicSize, View(d.Do("scroll -20")).Size);
+		// The view moves against the pointer, as if the diagram were dragged.
+		Assert.Equal((-2f, -1f, 4f), View(d.Do("scroll 1", "pan 0 0 2 1")));
+		// A far pan stops short of the edge of the bounds recorded when the scene loaded.
+		var far = View(d.Do("pan 0 0 -30 0"));
+		var right = UnityEngine.Object.FindObjectOfType<CameraBounds>().TopRightWorldPoint.x;
+		Assert.InRange(far.X, 0f, right - far.Size * UnityEngine.Screen.width / UnityEngine.Screen.height);
+		// A left drag does not pan; it places a class, and nothing moves while its panel is open.
+		Assert.Equal(far, View(d.Do("drag 2 -1 4 0")));
+		Assert.Contains("[Done]", d.Screen);
+		Assert.Equal(far, View(d.Do("scroll 1", "pan 2 -1 4 0")));
+		PlayerDriver.NoErrors();
 	}
 
 	[Fact]

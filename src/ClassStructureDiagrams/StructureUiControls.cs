@@ -184,6 +184,10 @@ namespace ClassStructureDiagrams
             // Controls are reset only when Structure reports that a next problem was loaded.
             if (Structure.Continue())
             {
+                // The next part starts on the student's new structure, not the model solution.
+                if (ShowingModelSolution)
+                    AlternateSolutionShown();
+
                 ProblemViewControls.SetActive(true);
                 FeedbackViewControls.SetActive(false);
             }

@@ -160,10 +160,12 @@ namespace Player
 
 		private static List<Component> Items() => Engine.ScreenItems();
 
-		/// <summary>The scene's name, then one line an item in hierarchy order.</summary>
+		/// <summary>The scene's name, the main camera's view if there is one, then one line an item in hierarchy order.</summary>
 		public string Screen()
 		{
 			var text = new StringBuilder($"== {Engine.ActiveSceneName} ==\n");
+			var camera = UnityEngine.Camera.main;
+			if (camera != null) text.Append($"view at {(Vector2)camera.transform.position} size {camera.orthographicSize:0.##}\n");
 			var items = Items();
 			// A control, a box or a coloured image shows the texts and images on it in its own line.
 			var shown = items.Where(i => i is Selectable or BoxCollider2D or Image)
