@@ -135,8 +135,10 @@ namespace UnityEngine
 				foreach (var inner in Tree(child.gameObject)) yield return inner;
 		}
 
-		private static IEnumerable<MonoBehaviour> LiveBehaviours() =>
-			AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Components.OfType<MonoBehaviour>().ToList()).Where(b => b.enabled);
+		/// <summary>The components of every active object, in hierarchy order.</summary>
+		internal static IEnumerable<Component> ActiveComponents() => AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Components);
+
+		private static IEnumerable<MonoBehaviour> LiveBehaviours() => ActiveComponents().OfType<MonoBehaviour>().Where(b => b.enabled);
 
 		private static bool Live(Behaviour b) => !b.Destroyed && b.enabled && b.gameObject.activeInHierarchy;
 
@@ -335,9 +337,8 @@ namespace UnityEngine
 			var camera = Camera.main;
 			if (camera == null) return null;
 			var point = camera.ScreenToWorldPoint(Input.mousePosition);
-			return AllObjects()
-				.Where(g => g.activeInHierarchy)
-				.SelectMany(g => g.Components.OfType<BoxCollider2D>())
+			return ActiveComponents()
+				.OfType<BoxCollider2D>()
 				.Where(c => c.enabled && c.bounds.Contains2D(point))
 				.OrderBy(c => c.transform.position.z)
 				.FirstOrDefault()?.gameObject;
@@ -358,12 +359,11 @@ namespace UnityEngine
 
 		public static Vector3 WorldToScreen(Vector3 world)
 		{
+			// The inverse of the camera's own mapping, from the world points at its view's corners.
 			var camera = Camera.main;
-			var height = 2f * camera.orthographicSize;
-			var width = height * Screen.width / Screen.height;
-			var origin = camera.transform.position;
-			return new Vector3((world.x - origin.x) / width * Screen.width + Screen.width / 2f,
-				(world.y - origin.y) / height * Screen.height + Screen.height / 2f, 0f);
+			Vector3 bottomLeft = camera.ViewportToWorldPoint(new Vector3()), topRight = camera.ViewportToWorldPoint(new Vector3(1f, 1f));
+			return new Vector3((world.x - bottomLeft.x) / (topRight.x - bottomLeft.x) * Screen.width,
+				(world.y - bottomLeft.y) / (topRight.y - bottomLeft.y) * Screen.height, 0f);
 		}
 
 		/// <summary>
@@ -371,8 +371,8 @@ namespace UnityEngine
 		/// each Image whose colour or sprite the code set, and each collider box.
 		/// </summary>
 		public static List<Component> ScreenItems() =>
-			AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Components.Where(c =>
-				c is Text or Selectable or BoxCollider2D || c is Image { ColorSet: true } || c is Image { overrideSprite: not null })).ToList();
+			ActiveComponents().Where(c =>
+				c is Text or Selectable or BoxCollider2D || c is Image { ColorSet: true } || c is Image { overrideSprite: not null }).ToList();
 
 		public static IEnumerable<Component> Under(Component item) => Tree(item.gameObject).SelectMany(g => g.Components);
 

@@ -47,7 +47,7 @@ namespace UnityEngine
 		}
 
 		public static T FindObjectOfType<T>() where T : Object =>
-			Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Components).OfType<T>().FirstOrDefault();
+			Engine.ActiveComponents().OfType<T>().FirstOrDefault();
 	}
 
 	public class GameObject : Object

@@ -152,10 +152,7 @@ namespace UnityEngine.UI
 	/// <summary>At most one of its toggles is on; every toggle may be off.</summary>
 	public class ToggleGroup : Behaviour
 	{
-		private IEnumerable<Toggle> Members => Engine.AllObjects()
-			.Where(g => g.activeInHierarchy)
-			.SelectMany(g => g.Components.OfType<Toggle>())
-			.Where(t => t.group == this && t.enabled);
+		private IEnumerable<Toggle> Members => Engine.ActiveComponents().OfType<Toggle>().Where(t => t.group == this && t.enabled);
 
 		internal void TurnOthersOff(Toggle on)
 		{
