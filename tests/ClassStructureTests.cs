@@ -270,8 +270,9 @@ public class ClassStructureTests
 		var d = Open(Activity.ClassesSingle);
 		var zoom = UnityEngine.Object.FindObjectOfType<ZoomAndPan>();
 		Assert.Equal((0f, 0f, zoom.StartingOrthographicSize), View(d.Screen));
-		// Scrolling changes the size, stopping at its limits.
-		Assert.Equal(zoom.MaxOrthographicSize, View(d.Do("scroll 1", "scroll 10")).Size);
+		// Scrolling changes the size, stopping at its limits; a zoom out past the bounds recorded when the scene
+		// loaded is undone, so 4 + 3 = 7 stays and the maximum of 15 is not reached.
+		Assert.Equal(7f, View(d.Do("scroll 1", "scroll 10")).Size);
 		Assert.Equal(zoom.MinOrthographicSize, View(d.Do("scroll -20")).Size);
 		// The view moves against the pointer, as if the diagram were dragged.
 		Assert.Equal((-2f, -1f, 4f), View(d.Do("scroll 1", "pan 0 0 2 1")));
@@ -279,6 +280,11 @@ public class ClassStructureTests
 		var far = View(d.Do("pan 0 0 -30 0"));
 		var right = UnityEngine.Object.FindObjectOfType<CameraBounds>().TopRightWorldPoint.x;
 		Assert.InRange(far.X, 0f, right - far.Size * UnityEngine.Screen.width / UnityEngine.Screen.height);
+		// Zooming out there would cross the edge, so it is undone, and a pan back inwards still moves the view.
+		Assert.Equal(far, View(d.Do("scroll 1")));
+		var inwards = View(d.Do("pan 0 0 2 0"));
+		Assert.Equal(far.X - 2, inwards.X, 2);
+		far = inwards;
 		// A left drag does not pan; it places a class, and nothing moves while its panel is open.
 		Assert.Equal(far, View(d.Do("drag 2 -1 4 0")));
 		Assert.Contains("[Done]", d.Screen);
@@ -362,6 +368,31 @@ public class ClassStructureTests
 				Solvable(Problem, $"seed {seed}, part 2");
 			}
 		}
+		PlayerDriver.NoErrors();
+	}
+
+	[Fact]
+	public void AMiddleClassKeepsItsOwnVersionOfAMemberItsTopClassDeclares()
+	{
+		var d = Open(Activity.InheritanceAdvanced);
+		var rng = typeof(Problem).GetField("RandomNumberGenerator", BindingFlags.NonPublic | BindingFlags.Instance);
+		foreach (var top in Problem.TopLevelClasses)
+			foreach (var middle in top.Subclasses.Where(s => s.Subclasses.Count > 0))
+				middle.Methods.Add(new InputClassMember { Name = top.Methods[0].Name, Description = "It does that in its own way." });
+		var middles = 0;
+		for (var seed = 0; seed < 20; seed++)
+		{
+			rng.SetValue(Problem, new System.Random(seed));
+			var e = Record.Exception(Problem.GenerateProblem);
+			Assert.True(e == null, $"seed {seed}: {e}");
+			foreach (var t in Problem.TargetClasses.Where(t => t.PseudocodeOnly && t.ParentName != null))
+			{
+				middles++;
+				var inherited = Problem.TopLevelClasses.Single(c => c.ClassName == t.ParentName).Methods[0].Name;
+				Assert.Equal(t.Name, t.ReachableMembers[inherited].ClassName);
+			}
+		}
+		Assert.True(middles > 0);
 		PlayerDriver.NoErrors();
 	}
 

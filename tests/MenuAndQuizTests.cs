@@ -61,6 +61,9 @@ public class MenuAndQuizTests
 		Assert.Contains("(would open the address \"\")", p.Output.ToString());
 		Assert.StartsWith("== _Scenes/MainMenu", p.Do("press Back"));
 		Assert.StartsWith("== _Scenes/MainMenu", p.Do("press Help", "key escape"));
+		// An Escape held on into the main menu is no new press there, so no quit dialog opens.
+		p.Do("press Help");
+		Assert.Equal("== _Scenes/MainMenu ==\nObject-Oriented Design\n[Play]\n[Help]\n[Quit]\n", p.HoldEscape(2));
 		PlayerDriver.NoErrors();
 	}
 
@@ -79,6 +82,8 @@ public class MenuAndQuizTests
 		Assert.StartsWith("== _Scenes/Activities/Quiz", p.Do("press Inheritance Quiz"));
 		Assert.StartsWith("== _Scenes/MainMenu", p.Do("press Back", "press Yes", "press Back"));
 		Assert.StartsWith("== _Scenes/MainMenu", p.Do("press Play", "key escape"));
+		p.Do("press Play");
+		Assert.DoesNotContain("quit?", p.HoldEscape(2));
 		PlayerDriver.NoErrors();
 	}
 

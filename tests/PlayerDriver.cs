@@ -39,5 +39,16 @@ class PlayerDriver
 
 	public string Screen => Session.Screen();
 
+	/// <summary>Holds Escape down over several frames, as a press longer than one frame does. Returns the screen.</summary>
+	public string HoldEscape(int frames)
+	{
+		for (var i = 0; i < frames; i++)
+		{
+			Engine.HoldKey(KeyCode.Escape);
+			Engine.Step();
+		}
+		return Screen;
+	}
+
 	public static void NoErrors() => Assert.Empty(Engine.Errors);
 }

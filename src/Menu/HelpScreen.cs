@@ -35,7 +35,7 @@ namespace Menu
 
         private void Update()
         {
-            if (Input.GetKey(KeyCode.Escape))
+            if (Input.GetKeyDown(KeyCode.Escape))
                 BackToMenu();
         }
     }

@@ -73,8 +73,8 @@ namespace Menu
         #endregion
         public void Update()
         {
-            // Held Escape keeps reopening the quit dialog each frame.
-            if (Input.GetKey(KeyCode.Escape))
+            // Only a new press counts, so an Escape still held from the scene before opens nothing.
+            if (Input.GetKeyDown(KeyCode.Escape))
                 ConfirmQuit();
         }
     }

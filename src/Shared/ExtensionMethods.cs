@@ -14,7 +14,7 @@ namespace Shared
 
 	        for (var i=0; i<list.Count; i++)
 	        {
-		        var randomIndex = random.Next(list.Count);
+		        var randomIndex = random.Next(i, list.Count);
 		        var temp = list[i];
 		        list[i] = list[randomIndex];
 		        list[randomIndex] = temp;

@@ -119,6 +119,7 @@ namespace UnityEngine
 		internal static readonly bool[] Buttons = new bool[3];
 		private static readonly bool[] Previous = new bool[3];
 		internal static readonly HashSet<KeyCode> Keys = new HashSet<KeyCode>();
+		private static readonly HashSet<KeyCode> KeysBefore = new HashSet<KeyCode>();
 		internal static float ScrollDelta;
 		private static readonly bool[] Down = new bool[3];
 		private static readonly bool[] Up = new bool[3];
@@ -135,6 +136,9 @@ namespace UnityEngine
 			KeyCode.Mouse1 => Buttons[1],
 			_ => Keys.Contains(key)
 		};
+
+		/// <summary>True in the first frame of a key held over several frames.</summary>
+		public static bool GetKeyDown(KeyCode key) => Keys.Contains(key) && !KeysBefore.Contains(key);
 
 		public static bool GetKeyUp(KeyCode key) => key switch
 		{
@@ -161,6 +165,8 @@ namespace UnityEngine
 
 		internal static void EndFrame()
 		{
+			KeysBefore.Clear();
+			KeysBefore.UnionWith(Keys);
 			Keys.Clear();
 			ScrollDelta = 0f;
 		}
@@ -168,6 +174,7 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			EndFrame();
+			KeysBefore.Clear();
 			Array.Clear(Buttons);
 			Array.Clear(Previous);
 			Array.Clear(Down);

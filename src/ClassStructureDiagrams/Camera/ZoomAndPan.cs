@@ -4,7 +4,7 @@ namespace ClassStructureDiagrams.Camera
 {
     /// <summary>
     /// Drives the main camera's orthographic size for zoom and this object's transform for pan,
-    /// from either touch or mouse input in the same frame.
+    /// from touch input, or from the mouse while nothing touches the screen.
     /// </summary>
     public class ZoomAndPan : MonoBehaviour
     {
@@ -33,14 +33,14 @@ namespace ClassStructureDiagrams.Camera
             // Make sure the window can currently be interacted with
             if (!Structure.IsInteractable) return;
 
-            // Touch and mouse are not exclusive; on a device with both, each handler runs every
-            // frame.
+            // On a device with both, the mouse is handled only while nothing touches the screen, so
+            // the two handlers never feed the centre in the same frame.
             if (Application.isMobilePlatform || Input.touchSupported)
             {
                 HandleTouchBehavior();
             }
 
-            if (Input.mousePresent)
+            if (Input.mousePresent && Input.touchCount == 0)
             {
                 HandleMouseBehavior();
             }
@@ -114,9 +114,13 @@ namespace ClassStructureDiagrams.Camera
         /// <param name="deltaMagnitude">the size of zoom transformation of the camera</param>
         public void Zoom(float deltaMagnitude)
         {
+            var oldSize                 = Camera.orthographicSize;
             // Clamped after adding so large deltas stop at the limits rather than being ignored.
             Camera.orthographicSize    += deltaMagnitude;
             Camera.orthographicSize     = Mathf.Clamp(Camera.orthographicSize, MinOrthographicSize, MaxOrthographicSize);
+            // As with a pan, a zoom that takes the view outside the recorded bounds is undone.
+            if (!Bounds.IsViewportInBounds())
+                Camera.orthographicSize = oldSize;
         }
 
         /// <summary>

@@ -142,11 +142,11 @@ namespace ClassStructureDiagrams.Problems
             get { return _expectedStructure; }
             set
             {
-                // The previous model solution is hidden before it is replaced, so that only one
-                // expected structure is visible after a re-evaluation.
-                if (_expectedStructure != null && _expectedStructure.activeSelf)
+                // The previous model solution is destroyed before it is replaced, so that only one
+                // expected structure is left after a re-evaluation.
+                if (_expectedStructure != null)
                 {
-                    _expectedStructure.SetActive(false);
+                    UnityEngine.Object.Destroy(_expectedStructure);
                 }
                 _expectedStructure = value;
                 // Every assigned structure is renamed, whatever name it had before.
@@ -279,7 +279,7 @@ namespace ClassStructureDiagrams.Problems
                 MultipleMatches = _multipleMatches.Count,
                 ExcessMembers = _excessMembers.Count,
                 ExcessMemButNotLow =
-                    _multipleMatches.Union(_excessMembers).ToList()
+                    _excessMembers.Except(_inheritanceTooLow).ToList()
                         .Count,
                 LowInheritance = _inheritanceTooLow.Count,
                 HighInheritance = _inheritanceTooHigh.Count
@@ -712,7 +712,7 @@ namespace ClassStructureDiagrams.Problems
         /// </summary>
         private void ComputeExpectedStructureAndPseduocode()
         {
-            // Assigning through the property hides any previous expected structure before the new
+            // Assigning through the property destroys any previous expected structure before the new
             // one replaces it.
             ExpectedStructure = new GameObject();
             ExpectedStructure.name = "ExpectedStructure";

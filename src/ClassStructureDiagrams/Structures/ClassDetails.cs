@@ -135,7 +135,7 @@ namespace ClassStructureDiagrams.Structures
 
             var memberRectTransform = member.GetComponent<RectTransform>();
             memberRectTransform.localScale = new Vector3(1f, 1f, 1f);
-            memberRectTransform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+            memberRectTransform.rotation = Quaternion.identity;
             memberRectTransform.localPosition = new Vector3(memberRectTransform.position.x, 0, 0);
         }
 

@@ -36,7 +36,7 @@ namespace Menu.TopicMenu
 
         private void Update()
         {
-            if (Input.GetKey(KeyCode.Escape))
+            if (Input.GetKeyDown(KeyCode.Escape))
                 BackToMenu();
         }
     }

@@ -160,7 +160,7 @@ namespace ClassStructureDiagrams.Problems.Levels
                             {
                                 interTarget = new TargetClass(
                                     interClassName,
-                                    pureInherit.ToDictionary(member => member.Name, member => member), interPlus - 1,
+                                    pureInherit.GroupBy(member => member.Name).ToDictionary(group => group.Key, group => group.Last()), interPlus - 1,
                                     true, topClass.ClassName);
                                 hierarchyTargets.Add(interTarget);
                             }
