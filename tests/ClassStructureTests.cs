@@ -350,15 +350,18 @@ public class ClassStructureTests
 		Assert.Equal(1, Boxes(d));
 	}
 
+	/// <summary>Gives the problem on screen a random number generator from the seed, so that a run can be repeated.</summary>
+	static void Seed(int seed) => typeof(Problem).GetField("RandomNumberGenerator", BindingFlags.NonPublic | BindingFlags.Instance)
+		.SetValue(Problem, new System.Random(seed));
+
 	[Theory, MemberData(nameof(Exercises))]
 	public void GeneratorsMakeSolvableProblems(Activity activity)
 	{
 		var d = Open(activity);
-		var rng = typeof(Problem).GetField("RandomNumberGenerator", BindingFlags.NonPublic | BindingFlags.Instance);
 		for (var seed = 0; seed < 200; seed++)
 		{
 			Structure.SetupProblem();
-			rng.SetValue(Problem, new System.Random(seed));
+			Seed(seed);
 			var e = Record.Exception(Problem.GenerateProblem);
 			Assert.True(e == null, $"seed {seed}: {e}");
 			Solvable(Problem, $"seed {seed}");
@@ -375,14 +378,13 @@ public class ClassStructureTests
 	public void AMiddleClassKeepsItsOwnVersionOfAMemberItsTopClassDeclares()
 	{
 		var d = Open(Activity.InheritanceAdvanced);
-		var rng = typeof(Problem).GetField("RandomNumberGenerator", BindingFlags.NonPublic | BindingFlags.Instance);
 		foreach (var top in Problem.TopLevelClasses)
 			foreach (var middle in top.Subclasses.Where(s => s.Subclasses.Count > 0))
 				middle.Methods.Add(new InputClassMember { Name = top.Methods[0].Name, Description = "It does that in its own way." });
 		var middles = 0;
 		for (var seed = 0; seed < 20; seed++)
 		{
-			rng.SetValue(Problem, new System.Random(seed));
+			Seed(seed);
 			var e = Record.Exception(Problem.GenerateProblem);
 			Assert.True(e == null, $"seed {seed}: {e}");
 			foreach (var t in Problem.TargetClasses.Where(t => t.PseudocodeOnly && t.ParentName != null))
