@@ -36,7 +36,7 @@ namespace ClassStructureDiagrams
 		public void Setup(Problem problem)
 		{
 			_userPseudocode = problem.UserPseudocode;
-			_modelPseudocode = problem.ExpectedPseduocode;
+			_modelPseudocode = problem.ExpectedPseudocode;
 
 			// default to show both
 			ShowBoth();

@@ -54,7 +54,7 @@ namespace ClassStructureDiagrams
 		public Text HelpButtonText;
 		private bool _makeInteractableAfterHidingPanel;
 
-		private const string _helpText = "Press anywhere in the white area to create a class. " +
+		private const string HelpText = "Press anywhere in the white area to create a class. " +
 			"A window will pop up to set the details of the class. " +
 			"You need to give a class a name. You can use the toggle to indicate if a method or field should be part of the class. " +
 			"You can hide the ones you haven't selected to make it easier to see what you have.\n\n" +
@@ -275,7 +275,7 @@ namespace ClassStructureDiagrams
 		public void SwitchToHelpText()
 		{
 			TextPanelHeader.text = "Help";
-			TextPanelRegularDisplay.text = _helpText;
+			TextPanelRegularDisplay.text = HelpText;
 			TextScrollRect.verticalNormalizedPosition = 1f;
 			HelpButtonText.text = "Problem";
 			HelpButton.onClick.RemoveAllListeners();

@@ -167,7 +167,7 @@ namespace ClassStructureDiagrams.Problems
         /// <summary>
         /// The pseudocode representation of a problem class solution
         /// </summary>
-        public string ExpectedPseduocode { get; set; }
+        public string ExpectedPseudocode { get; set; }
 
         public ProblemScore Score { get; set; }
         #endregion
@@ -290,7 +290,7 @@ namespace ClassStructureDiagrams.Problems
             IsCorrect = EvaluateProblemRules(userClasses, basicMatch);
             Feedback = GenerateFeedback();
             ComputeUserStructurePseudocode(userClasses);
-            ComputeExpectedStructureAndPseduocode();
+            ComputeExpectedStructureAndPseudocode();
         }
 
         protected virtual bool EvaluateProblemRules(List<Class> userClasses, bool basicRulesMet)
@@ -341,17 +341,17 @@ namespace ClassStructureDiagrams.Problems
                 var userClassMemberNames = userClass.Model.ReachableMembers;
 
                 //Check which of the children members needed are missing from the parent
-                var unmatchedMembersCount = requiredMembers.Keys.Where(memberName => !userClassMemberNames.ContainsKey(memberName))
+                var unmatchedMembers = requiredMembers.Keys.Where(memberName => !userClassMemberNames.ContainsKey(memberName))
                     .ToList();
 
                 //If that's less than the current then override all, if it's the same then it's an equal match
-                if (unmatchedMembersCount.Count < lowestUnmatchedCount)
+                if (unmatchedMembers.Count < lowestUnmatchedCount)
                 {
                     matchingClasses.Clear();
                     matchingClasses.Add(userClass);
-                    lowestUnmatchedCount = unmatchedMembersCount.Count;
+                    lowestUnmatchedCount = unmatchedMembers.Count;
                 }
-                else if (unmatchedMembersCount.Count == lowestUnmatchedCount)
+                else if (unmatchedMembers.Count == lowestUnmatchedCount)
                 {
                     matchingClasses.Add(userClass);
                 }
@@ -360,7 +360,7 @@ namespace ClassStructureDiagrams.Problems
             return ExactMatchExists(targetClass, matchingClasses, lowestUnmatchedCount, requiredCount);
         }
 
-        private bool ExactMatchExists(TargetClass targetClass, List<Class> matchingClasses, int unmatchedMembersCount, int matchesRequried)
+        private bool ExactMatchExists(TargetClass targetClass, List<Class> matchingClasses, int unmatchedMembersCount, int matchesRequired)
         {
             // The search starts at requiredCount, so a class that misses every member still ties
             // and gets collected. Only a count of zero missing members is a real candidate here.
@@ -374,7 +374,7 @@ namespace ClassStructureDiagrams.Problems
 
             //Now we have matching classes, the best version is an exact match or one with the least missing details (or something goes TERRIBLY wrong)
             //Only get the matching classes that have this number of matches
-            List<Class> exactMatches = matchingClasses.Where(c => c.Model.ReachableMembers.Count == matchesRequried)
+            List<Class> exactMatches = matchingClasses.Where(c => c.Model.ReachableMembers.Count == matchesRequired)
                 .ToList();
 
             if (exactMatches.Count == 1)
@@ -399,13 +399,13 @@ namespace ClassStructureDiagrams.Problems
             _excessMembers.Add(targetClass);
 
             //Find the classes that have the smallest number of matches
-            int fewestUnusedMembers = matchingClasses[0].Model.ReachableMembers.Count - matchesRequried;
+            int fewestUnusedMembers = matchingClasses[0].Model.ReachableMembers.Count - matchesRequired;
             var fewestUsedMemberClasses = new List<Class>();
             fewestUsedMemberClasses.Add(matchingClasses[0]);
             for (int i = 1; i < matchingClasses.Count; i++)
             {
                 Class matchingClass = matchingClasses[i];
-                int modelUnusedMembersCount = matchingClass.Model.ReachableMembers.Count - matchesRequried;
+                int modelUnusedMembersCount = matchingClass.Model.ReachableMembers.Count - matchesRequired;
                 if (modelUnusedMembersCount < fewestUnusedMembers)
                 {
                     fewestUsedMemberClasses.Clear();
@@ -710,7 +710,7 @@ namespace ClassStructureDiagrams.Problems
         /// Builds the game object representation of the expected solution from the target classes
         /// and extracts the pseudocode definition of the solution
         /// </summary>
-        private void ComputeExpectedStructureAndPseduocode()
+        private void ComputeExpectedStructureAndPseudocode()
         {
             // Assigning through the property destroys any previous expected structure before the new
             // one replaces it.
@@ -751,7 +751,7 @@ namespace ClassStructureDiagrams.Problems
                     }
                 }
             }
-            ExpectedPseduocode = sb.ToString();
+            ExpectedPseudocode = sb.ToString();
             // The model solution stays hidden until ShowExpectedStructure activates it.
             ExpectedStructure.SetActive(false);
         }

@@ -94,13 +94,12 @@ namespace ClassStructureDiagrams.Structures
 			var screenMin = cameraBounds.BottomLeftWorldPoint;
 			var screenMax = cameraBounds.TopRightWorldPoint;
 
-			// Despite their names, these flags are true when that edge is inside the screen.
-			var outsideLeftBoundary = colliderBounds.min.x >= screenMin.x;
-			var outsideBottomBoundary = colliderBounds.min.y >= screenMin.y;
-			var outsideRightBoundary = colliderBounds.max.x <= screenMax.x;
-			var outsideUpperBoundary = colliderBounds.max.y <= screenMax.y;
+			var insideLeftBoundary = colliderBounds.min.x >= screenMin.x;
+			var insideBottomBoundary = colliderBounds.min.y >= screenMin.y;
+			var insideRightBoundary = colliderBounds.max.x <= screenMax.x;
+			var insideUpperBoundary = colliderBounds.max.y <= screenMax.y;
 
-			if (outsideLeftBoundary && outsideRightBoundary && outsideBottomBoundary && outsideUpperBoundary)
+			if (insideLeftBoundary && insideRightBoundary && insideBottomBoundary && insideUpperBoundary)
 			{
 				//inside the bounds, we don't need to do anythign
 				return false;
@@ -112,33 +111,33 @@ namespace ClassStructureDiagrams.Structures
 			}
 
 			//half of the with and height of the class (minus padding)
-			var _size = collider.size - new Vector2(ColliderPadding, ColliderPadding);
+			var size = collider.size - new Vector2(ColliderPadding, ColliderPadding);
 
-			var halfWidth = _size.x / 2f;
-			var halfHeight = _size.y / 2f;
+			var halfWidth = size.x / 2f;
+			var halfHeight = size.y / 2f;
 			var yOffset = collider.offset.y;
 
 			var changeInPosition = new Vector3();
 
 			var position = transform.position;
 
-			if (!outsideLeftBoundary)
+			if (!insideLeftBoundary)
 			{
 				// Shifts the centre so the collider edge lands exactly on the screen edge. For
 				// example, x 0.5, screenMin.x 0 and halfWidth 1 give 0.5 - 0 - 1 = -0.5, and
 				// subtracting that moves the container to x 1.
 				changeInPosition.x = (position.x - screenMin.x) - (halfWidth);
 			}
-			else if (!outsideRightBoundary)
+			else if (!insideRightBoundary)
 			{
 				changeInPosition.x = (position.x - screenMax.x) + (halfWidth);
 			}
 
-			if (!outsideBottomBoundary)
+			if (!insideBottomBoundary)
 			{
 				changeInPosition.y = (position.y - screenMin.y) - (halfHeight) + yOffset;
 			}
-			else if (!outsideUpperBoundary)
+			else if (!insideUpperBoundary)
 			{
 				changeInPosition.y = (position.y - screenMax.y) + (halfHeight) + yOffset;
 			}

@@ -60,12 +60,12 @@ namespace ClassStructureDiagrams.Problems.Levels
             {
                 // Each member gets the caller's strict visibility or public with even odds,
                 // independent of the other members.
-                Visibility visibly = (RandomNumberGenerator.Next(2) == 0) ? strictVisibility : Visibility.Public;
-                ReachableMember reachable = new ReachableMember(member.Name, className, visibly);
+                Visibility visibility = (RandomNumberGenerator.Next(2) == 0) ? strictVisibility : Visibility.Public;
+                ReachableMember reachable = new ReachableMember(member.Name, className, visibility);
                 reachableMembers.Add(reachable);
                 // The strict visibility keeps the original description and public gets the
                 // alternate one, so the text tells the student which to choose.
-                descriptionDict[reachable] = visibly == strictVisibility ? member.Description : member.AlternateDescription;
+                descriptionDict[reachable] = visibility == strictVisibility ? member.Description : member.AlternateDescription;
             }
 
             return reachableMembers;
