@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using LevelBackground.DataModel;
 using Newtonsoft.Json;
 using Shared.Attributes;
@@ -22,7 +23,7 @@ namespace LevelBackground
             // in display order.
             var resourceName = EnumUtil.GetActivityData(SceneManager.Activity).ActivityDataSource;
             var json = Resources.Load<TextAsset>(resourceName);
-            var background = JsonConvert.DeserializeObject<System.Collections.Generic.List<BackgroundInformationEntry>>(json.text);
+            var background = JsonConvert.DeserializeObject<List<BackgroundInformationEntry>>(json.text);
             // The parsed text is no longer needed once the entries are built, so the asset is
             // released.
             Resources.UnloadAsset(json);

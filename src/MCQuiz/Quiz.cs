@@ -24,7 +24,7 @@ namespace MCQuiz
 
             // The questions file named by the activity data is loaded from Resources and parsed as
             // a JSON list of questions.
-            ActivityData activityData = ((Activity)SceneManager.Activity).GetActivityData();
+            ActivityData activityData = SceneManager.Activity.GetActivityData();
 
             TextAsset asset = Resources.Load<TextAsset>(activityData.ActivityDataSource);
 
@@ -81,7 +81,7 @@ namespace MCQuiz
             // screen.
             StoreCurrentQuestionState();
 
-            QuizStats stats = new(((Activity)SceneManager.Activity), completion, Questions, SceneManager.Parameters.Retries);
+            QuizStats stats = new(SceneManager.Activity, completion, Questions, SceneManager.Parameters.Retries);
             
             Analytics.QuizEvent(stats);
             // The quiz time is added to the total activity time, which can trigger the

@@ -715,7 +715,6 @@ namespace ClassStructureDiagrams.Problems
             // Assigning through the property destroys any previous expected structure before the new
             // one replaces it.
             ExpectedStructure = new GameObject();
-            ExpectedStructure.name = "ExpectedStructure";
             _containersToRelocate = new List<ClassContainer>();
             var structuresByName = new Dictionary<string, Class>();
             var queue = new Queue<TargetClass>(TargetClasses);

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Shared;
+using Shared.Analytics;
+using Shared.DataModel;
 
 namespace MCQuiz.DataModel
 {
@@ -13,7 +15,7 @@ namespace MCQuiz.DataModel
     public class QuestionData
     {
         [JsonConstructor]
-        public QuestionData(int id, string questionStatement, System.Collections.Generic.List<AnswerOptionData> answerOptions, string image)
+        public QuestionData(int id, string questionStatement, List<AnswerOptionData> answerOptions, string image)
         {
             Id = id;
             QuestionStatement = questionStatement;
@@ -30,7 +32,7 @@ namespace MCQuiz.DataModel
 
         public readonly int Id;
         public readonly string QuestionStatement;
-        public readonly System.Collections.Generic.List<AnswerOptionData> AnswerOptions;
+        public readonly List<AnswerOptionData> AnswerOptions;
         public readonly string Image;
 
         private readonly Stopwatch _stopwatch;
@@ -64,11 +66,11 @@ namespace MCQuiz.DataModel
     /// <summary>
     /// Score and total time are worked out once, when the event is built.
     /// </summary>
-    public class QuizStats : Shared.Analytics.AnalyticsEvent
+    public class QuizStats : AnalyticsEvent
     {
-        public readonly System.Collections.Generic.List<QuestionData> Questions;
+        public readonly List<QuestionData> Questions;
 
-        public QuizStats(Shared.Activities.Activity activity, Shared.DataModel.ActivityCompletion completion, System.Collections.Generic.List<QuestionData> questions, int retries)
+        public QuizStats(Shared.Activities.Activity activity, ActivityCompletion completion, List<QuestionData> questions, int retries)
             : base(
                 activity,
                 completion,
@@ -85,11 +87,11 @@ namespace MCQuiz.DataModel
         /// The proportion is the number correct divided by the question count, for example 3 of 4
         /// gives 0.75; an empty list gives 0/0, which is NaN.
         /// </summary>
-        private static double GetCorrectProportion(System.Collections.Generic.List<QuestionData> questions) => 1.0 * questions.Count(q => q.SelectedAnswer.IsCorrect) / questions.Count;
+        private static double GetCorrectProportion(List<QuestionData> questions) => 1.0 * questions.Count(q => q.SelectedAnswer.IsCorrect) / questions.Count;
         /// <summary>
         /// Sums each question's open time, for example 12s + 30s = 42s.
         /// </summary>
-        private static TimeSpan SumQuestionTimes(System.Collections.Generic.List<QuestionData> questions) => questions.Aggregate(TimeSpan.Zero, (t, q) => t + q.TimeTaken);
+        private static TimeSpan SumQuestionTimes(List<QuestionData> questions) => questions.Aggregate(TimeSpan.Zero, (t, q) => t + q.TimeTaken);
     }
 
     #endregion

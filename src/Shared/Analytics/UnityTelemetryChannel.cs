@@ -48,13 +48,14 @@ namespace Shared.Analytics
             foreach (var kvp in allItems)
             {
                 // Every item is cast to EventTelemetry; other telemetry types would throw here.
+                var eventItem = (EventTelemetry) kvp.Value;
                 var entry = new TelemetryBufferEntry
                 {
                     Id = kvp.Key,
-                    EventName = ((EventTelemetry) kvp.Value).Name,
-                    Metrics = ((EventTelemetry) kvp.Value).Metrics,
-                    Properties = ((EventTelemetry) kvp.Value).Properties,
-                    Timestamp = ((EventTelemetry) kvp.Value).Timestamp
+                    EventName = eventItem.Name,
+                    Metrics = eventItem.Metrics,
+                    Properties = eventItem.Properties,
+                    Timestamp = eventItem.Timestamp
                 };
 
                 // This does not take TelemetryBuffer.Lock, unlike Analytics.BufferEvent.

@@ -1,5 +1,4 @@
 using Shared.Attributes;
-using Shared.Scenes;
 using System.Linq;
 using System.Reflection;
 using Shared.Activities;

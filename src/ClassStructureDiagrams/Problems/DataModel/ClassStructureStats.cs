@@ -1,4 +1,3 @@
-using ClassStructureDiagrams.Problems.DataModel;
 using Shared.Activities;
 using Shared.Analytics;
 using Shared.DataModel;
