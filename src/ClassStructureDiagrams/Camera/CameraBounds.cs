@@ -16,9 +16,9 @@ namespace ClassStructureDiagrams.Camera
         {
             // Viewport (0,0) is the bottom-left corner; the bottom edge is raised by
             // ControlPanelBuffer so that strip counts as outside the bounds.
-            var bounds = UnityEngine.Camera.main.ViewportToWorldPoint(new Vector3());
-            bounds.y += ControlPanelBuffer;
-            BottomLeftWorldPoint = bounds;
+            var bottomLeftPoint = UnityEngine.Camera.main.ViewportToWorldPoint(new Vector3());
+            bottomLeftPoint.y += ControlPanelBuffer;
+            BottomLeftWorldPoint = bottomLeftPoint;
             TopRightWorldPoint = UnityEngine.Camera.main.ViewportToWorldPoint(new Vector3(1, 1));
         }
 

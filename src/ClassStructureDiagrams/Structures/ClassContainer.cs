@@ -75,7 +75,7 @@ namespace ClassStructureDiagrams.Structures
 
 		public void Resize(object sender, System.ComponentModel.PropertyChangedEventArgs args)
 		{
-			if(args.PropertyName == "Size")
+			if(args.PropertyName == nameof(Class.Size))
 			{
 				var newSize = RootClass.Size;
 				GetComponent<BoxCollider2D>().size = newSize + new Vector2(ColliderPadding, ColliderPadding);

@@ -180,8 +180,8 @@ namespace ClassStructureDiagrams.Problems.Levels
                         // if this is a two-extend case, the derived class is the intermediary class, and its inheritance set will
                         // be different from the reg immSubClass class if the derived class' visibility modifier is higher than the 
                         // base level's visibility modifier
-                        var inheritanceTree = interClassName ?? (topClass.ClassName == subSubClass.ClassName ? null : topClass.ClassName);
-                        hierarchyTargets.Add(new TargetClass(subSubClass.ClassName, baseClassData, interPlus, false, inheritanceTree));
+                        var parentName = interClassName ?? (topClass.ClassName == subSubClass.ClassName ? null : topClass.ClassName);
+                        hierarchyTargets.Add(new TargetClass(subSubClass.ClassName, baseClassData, interPlus, false, parentName));
                         
                         var localDesc = new StringBuilder(subSubClass.Description);
                         

@@ -60,8 +60,8 @@ namespace ClassStructureDiagrams.Problems.Levels
                     childReachables[childMember.Name] = new ReachableMember(childMember.Name, child.ClassName, Visibility.Private);
                 }
 
-                TargetClass bestMatch = new TargetClass(child.ClassName, childReachables, 1, false, rootClass.ClassName);
-                targetClasses.Add(bestMatch);
+                TargetClass childTarget = new TargetClass(child.ClassName, childReachables, 1, false, rootClass.ClassName);
+                targetClasses.Add(childTarget);
             }
 
             StringBuilder problemText = new StringBuilder(this.Context).Append("\n\n");
