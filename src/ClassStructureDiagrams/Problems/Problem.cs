@@ -279,8 +279,7 @@ namespace ClassStructureDiagrams.Problems
                 MultipleMatches = _multipleMatches.Count,
                 ExcessMembers = _excessMembers.Count,
                 ExcessMemButNotLow =
-                    _excessMembers.Except(_inheritanceTooLow).ToList()
-                        .Count,
+                    _excessMembers.Except(_inheritanceTooLow).Count(),
                 LowInheritance = _inheritanceTooLow.Count,
                 HighInheritance = _inheritanceTooHigh.Count
             };
@@ -556,7 +555,7 @@ namespace ClassStructureDiagrams.Problems
                 }
             }
             else if (_unmatchedClasses.Count <
-                TargetClasses.Where(t => !t.PseudocodeOnly).ToList().Count)
+                TargetClasses.Count(t => !t.PseudocodeOnly))
             {
                 positives.Add("Your class structure partially represents the problem description");
             }
